@@ -4,8 +4,10 @@ using Mir4Launcher.PopupMessage;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.IO;
+using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -121,6 +123,27 @@ namespace Launcher
                 PrintLog.ExceptionLog(ex, "MainViewModel.SaveImage()", saveFull);
                 ShowCommonPopup(ex.Message, PopupCommon.ButtonType.Ok, null, LauncherClose);
             }
+        }
+        public void LoadCacheImage()
+        {
+            var cacheFolder = ProcessManager.GetLauncherInstallPath() + Mir4Launcher.Properties.Settings.Default.TemporaryFolderPath;
+            if (!Directory.Exists(cacheFolder))
+                return;
+
+            bgLocalImageList = new List<string>(Directory.GetFiles(cacheFolder));
+            foreach (var localFile in bgLocalImageList)
+                BGImageList.Add(LoadImage(File.ReadAllBytes(localFile)));
+        }
+
+        public void BGImageList_Clear()
+        {
+            BGImageList.Clear();
+        }
+
+        public void BGImageList_Add((BitmapImage Image, string Path) img)
+        {
+            BGImageList.Add(img.Image);
+            SaveImage(img.Image, img.Path);
         }
         #endregion Implementation for Image
         #region "[Bind]
@@ -275,6 +298,8 @@ namespace Launcher
         {
             StrFirstClient = BtnString.GetString("RunClient1");
             StrSecondClient = BtnString.GetString("RunClient2");
+            StrBtnCommunity = BtnString.GetString("BtnCommunity");
+            StrBtnOption = BtnString.GetString("BtnOption");
         }
 
         public override void UpdateFontFamily(string strFontPath)
@@ -361,6 +386,26 @@ namespace Launcher
                     break;
             }
         }
+
+        private void OnBtnGameClick(object obj)
+        {
+            StartGameRun(Convert.ToInt32(obj));
+        }
+
+        private void OnBtnWebLinkClick(object obj)
+        {
+            CommunityPopupOpen = true;
+        }
+
+        private void OnWebBtnClick(object obj)
+        {
+            OpenCommunity(obj as CommunityData);
+            CommunityPopupOpen = false;
+        }
+
+        private void BGImageList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => OnPropertyChanged(nameof(BGImageList));
+
+        private void CommunityList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => OnPropertyChanged(nameof(CommunityList));
         #endregion
         #region "[Custom]
 
@@ -408,6 +453,7 @@ namespace Launcher
         #region "[Game Update]
 
         public int LastUpdateVersion { get; set; } = 0;
+        public LauncherStatus LauncherStatus { get; set; } = LauncherStatus.Ready;
 
         public void Init_Version()
         {
@@ -424,6 +470,66 @@ namespace Launcher
 
             ProcessManager.SetProcessExitedEvent(1, new EventHandler(OnClientFinished));
             PrintLog.WRITE_LOG(@"RunClient(1)");
+        }
+
+        /// <summary>
+        /// Asks the patch server for the latest client version and, when the installed one is
+        /// older, has the patch view download it. MAIN makes the main window record the version.
+        /// </summary>
+        public void VersionCheck()
+        {
+            try
+            {
+                LauncherStatus = LauncherStatus.CompareFile;
+                using (var client = new HttpClient())
+                {
+                    var versionUri = new Uri(new Uri(Mir4Launcher.Properties.Settings.Default.ServerURL), "version.txt");
+                    LastUpdateVersion = int.Parse(client.GetStringAsync(versionUri).GetAwaiter().GetResult().Trim());
+                }
+
+                if (LastUpdateVersion > Mir4Launcher.Properties.Settings.Default.ClientVersion)
+                {
+                    App.LauncherStatus = App.LAUNCHER_STATUS.DOWNLOAD;
+                    LauncherStatus = LauncherStatus.DownloadFile;
+                    ((PatchWindow)WindowManager.Instance.GetWindow(WindowManager.EWindowType.Patch)).StartUpdate(LastUpdateVersion);
+                }
+
+                LauncherStatus = LauncherStatus.Finish;
+                App.LauncherStatus = App.LAUNCHER_STATUS.MAIN;
+            }
+            catch (Exception ex)
+            {
+                PrintLog.ExceptionLog(ex, "MainViewModel.VersionCheck()", "");
+                ShowCommonPopup(ex.Message, PopupCommon.ButtonType.Ok, null, LauncherClose);
+            }
+        }
+
+        private void FolderUpdateTick(object sender, EventArgs e)
+        {
+            if (LauncherStatus == LauncherStatus.Ready)
+                VersionCheck();
+
+            UpdateButtonState(LauncherStatus);
+
+            if (LauncherStatus == LauncherStatus.Finish)
+            {
+                _UpdateCheckFinished = true;
+                _canStartGame = true;
+                _FolderUpdate.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Runs on the exited client's thread; back on the UI thread the timer applies the
+        /// button state once more, which enables that client's button.
+        /// </summary>
+        private void OnClientFinished(object sender, EventArgs e)
+        {
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                _UpdateCheckFinished = false;
+                _FolderUpdate.Start();
+            });
         }
         #endregion [Game Update]
     }

@@ -7,6 +7,7 @@ namespace Mir4Launcher
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Data;
+    using System.Windows.Input;
     using System.Windows.Media.Animation;
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
@@ -44,10 +45,11 @@ namespace Mir4Launcher
         /// </summary>
         private bool _FirstAnimation = (0 == -1);
         /// <summary>
-        /// Resting Canvas.Left of the strip is -290. slideMove and animationUpdate also read this
-        /// field to pick which way the current image changes.
+        /// Where the strip stops, in slider widths: 1 (Canvas.Left -ActualWidth) is the resting
+        /// place that shows CurrentItem, 0 shows PrevItem and 2 NextItem. slideMove sets it and
+        /// animationUpdate reads it to pick which way the current image changes.
         /// </summary>
-        private double _CurrentPosition = -290f;
+        private double _CurrentPosition = 1f;
         /// <summary>
         /// Sign of the move in progress, or 0 after completion. While animating, a second move with
         /// the same sign is ignored.
@@ -131,8 +133,21 @@ namespace Mir4Launcher
             // Raise Items first so bindings see the new list, then recompute the current and
             // neighbouring images.
             this.OnPropertyChanged("Items");
-            slideMove();
+            slideMove(0);
             UpdateLoad();
+        }
+
+        /// <summary>
+        /// Follows the new list's changes instead of the old one's.
+        /// </summary>
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var slider = (MMImageSlider)d;
+            if (e.OldValue is INotifyCollectionChanged oldList)
+                oldList.CollectionChanged -= slider.OnItemSource_CollectionChanged;
+            if (e.NewValue is INotifyCollectionChanged newList)
+                newList.CollectionChanged += slider.OnItemSource_CollectionChanged;
+            slider.UpdateLoad();
         }
 
         #endregion
@@ -306,9 +321,8 @@ namespace Mir4Launcher
 
         private void OnTimerTick(object sender, EventArgs e)
         {
-            // The tick moves the strip only while _FirstAnimation is true; otherwise it does
-            // nothing.
-            if (_FirstAnimation == true) slideMove((double)1);
+            // The tick moves the strip only while no slide runs.
+            if (_FirstAnimation == false) slideMove((double)1);
         }
 
         #endregion
@@ -352,13 +366,24 @@ namespace Mir4Launcher
             }
         }
 
+        // The arrows show while the mouse is over the slider.
+        private void OnSliderMouseEnter(object sender, MouseEventArgs e)
+        {
+            BtnVisibleArrow = true;
+        }
+
+        private void OnSliderMouseLeave(object sender, MouseEventArgs e)
+        {
+            BtnVisibleArrow = false;
+        }
+
         #endregion
 
         #region Slide
 
         private void slideMove(double _position)
         {
-            var _from = (double)-290;
+            var _from = -ActualWidth;
             var _to = (double)-290;
             var _speedRatio = (double)1;
             if (_FirstAnimation == true)
@@ -370,9 +395,8 @@ namespace Mir4Launcher
             }
 
             _CurrentMove = _position;
-            // Any value other than 2 becomes -290, which animationUpdate reads as below -1 and so
-            // steps to the previous image.
-            if (_CurrentPosition == 2) _CurrentPosition = _position; else _CurrentPosition = -290f;
+            // Previous (+1) stops at 0, next (-1) at 2, and 0 goes back to rest at 1.
+            _CurrentPosition = 1 - _position;
             _to = -ActualWidth * _CurrentPosition;
 
             var _distance = (_to - _from);
@@ -410,11 +434,11 @@ namespace Mir4Launcher
             _Animation.Completed -= new EventHandler(OnNextAnimationCompleted);
             _FirstAnimation = false;
             _CurrentMove = (double)0;
-            // Change the current image before snapping back to -290, so the reset position already
+            // Change the current image before snapping back to rest, so the reset position already
             // shows the new image.
             animationUpdate();
             SlideCanvas.BeginAnimation(Canvas.LeftProperty, null);
-            SlideCanvas.SetValue(Canvas.LeftProperty, (double)-290);
+            SlideCanvas.SetValue(Canvas.LeftProperty, -ActualWidth);
         }
 
         private void animationUpdate()
@@ -428,22 +452,22 @@ namespace Mir4Launcher
             //Posicion siguiente.
             if (_CurrentPosition > 1)
             {
-                // Above 1 steps forward and wraps to index 0; below -1 steps back and wraps to the
-                // last index. Values from -1 to 1 keep the current image.
+                // Above 1 steps forward and wraps to index 0; below 1 steps back and wraps to the
+                // last index. 1 keeps the current image.
                 int _nextIndex = _ListCurrentIndex + 1;
                 if (_nextIndex > (_ListCurrent.Count() - 1)) { _nextIndex = 0; }
                 CurrentItem = _ListCurrent[_nextIndex];
             }
             //Posicion anterios.
-            else if (_CurrentPosition < -1)
+            else if (_CurrentPosition < 1)
             {
                 int _PrevIndex = _ListCurrentIndex - 1;
                 if (_PrevIndex < 0) { _PrevIndex = _ListCurrent.Count() - 1; }
                 CurrentItem = _ListCurrent[_PrevIndex];
             }
 
-            // Reset so the next completion does not repeat this step.
-            _CurrentPosition = (double)0;
+            // Reset to rest so the next completion does not repeat this step.
+            _CurrentPosition = (double)1;
         }
 
         #endregion
@@ -454,6 +478,12 @@ namespace Mir4Launcher
 
     public partial class ArrayToCountConverter : IValueConverter
     {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // The number of items; null counts as none.
+            return (value as IEnumerable)?.Cast<object>().Count() ?? 0;
+        }
+
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // One-way only. UnsetValue tells the binding not to write anything back to the source.

@@ -1,3 +1,4 @@
+using Launcher;
 using System;
 using System.Windows;
 using System.Windows.Interop;
@@ -59,7 +60,7 @@ namespace Mir4Launcher
         public void UpdateStatus()
         {
             PatchView.UpdatePatchStatus(App.LauncherStatus);
-            ViewModel.UpdateButtonState(App.LauncherStatus);
+            ViewModel.UpdateButtonState(ViewModel.LauncherStatus);
 
             if (App.LAUNCHER_STATUS.MAIN == App.LauncherStatus)
             {
@@ -74,6 +75,11 @@ namespace Mir4Launcher
 
         private void PatchView_Loaded(object sender, RoutedEventArgs e)
         {
+        }
+
+        private void BtnOption_Click(object sender, RoutedEventArgs e)
+        {
+            new PopupOption() { Owner = this }.ShowDialog();
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Mir4Launcher
         {
             // Registered before InitializeComponent, so the window is already in the registry
             // while its XAML loads. OnClosed removes it again.
-            WindowRegistry.GetInstance().AddWindow(WindowRegistry.WindowKind.PopupOption, this);
+            WindowManager.Instance.AddWindow(WindowManager.EWindowType.PopupOption, this);
 
             InitializeComponent();
 
@@ -31,7 +31,7 @@ namespace Mir4Launcher
 
         protected override void OnClosed(EventArgs e)
         {
-            WindowRegistry.GetInstance().RemoveWindow(WindowRegistry.WindowKind.PopupOption);
+            WindowManager.Instance.RemoveWindow(WindowManager.EWindowType.PopupOption);
         }
         #endregion
 
