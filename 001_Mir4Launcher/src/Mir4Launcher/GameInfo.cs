@@ -80,10 +80,11 @@ namespace Mir4Launcher
                     if (strLauncherData == "")
                         return true;
 
-                    // Every '#' becomes a double quote before parsing, so text stored with '#' as
-                    // quotes parses; files from WriteGameData use ordinary quotes and pass through
-                    // unchanged.
-                    strLauncherData = strLauncherData.Replace('#', '"');
+                    // Text stored with '#' as quotes holds no double quote, and only there does
+                    // every '#' become one; files from WriteGameData use ordinary quotes and keep
+                    // any '#' in their values.
+                    if (!strLauncherData.Contains('"'))
+                        strLauncherData = strLauncherData.Replace('#', '"');
                     JObject jobj = JObject.Parse(strLauncherData);
                     GameInfo.InitGameData(ref outData, jobj);
                     return true;
@@ -125,7 +126,8 @@ namespace Mir4Launcher
                     if (strClientData == "")
                         return true;
 
-                    strClientData = strClientData.Replace('#', '"');
+                    if (!strClientData.Contains('"'))
+                        strClientData = strClientData.Replace('#', '"');
                     JObject jobj = JObject.Parse(strClientData);
                     outClientData.client_version = MirUtil.GetObject(jobj, "client_version", "-1");
                     outClientData.one_process_id = MirUtil.GetObject(jobj, "one_process_id", "0");
