@@ -30,9 +30,9 @@ namespace Mir4Launcher
         /// The three images shown by the slider. All stay null until ItemsSource holds at least one
         /// BitmapImage.
         /// </summary>
-        BitmapImage _CurrentItem = (System.Windows.Media.Imaging.BitmapImage)null;
-        BitmapImage _PrevItem = (System.Windows.Media.Imaging.BitmapImage)null;
-        BitmapImage _NextItem = (System.Windows.Media.Imaging.BitmapImage)null;
+        BitmapImage _CurrentItem = null;
+        BitmapImage _PrevItem = null;
+        BitmapImage _NextItem = null;
 
         #endregion
 
@@ -40,25 +40,24 @@ namespace Mir4Launcher
 
         private DoubleAnimation _Animation;
         /// <summary>
-        /// Starts false, since 0 == -1 is false. It is true while a slide animation runs and goes
-        /// back to false when that animation completes.
+        /// True while a slide animation runs; false again when that animation completes.
         /// </summary>
-        private bool _FirstAnimation = (0 == -1);
+        private bool _IsAnimating = false;
         /// <summary>
         /// Where the strip stops, in slider widths: 1 (Canvas.Left -ActualWidth) is the resting
         /// place that shows CurrentItem, 0 shows PrevItem and 2 NextItem. slideMove sets it and
         /// animationUpdate reads it to pick which way the current image changes.
         /// </summary>
-        private double _CurrentPosition = 1f;
+        private double _CurrentPosition = 1;
         /// <summary>
-        /// Sign of the move in progress, or 0 after completion. While animating, a second move with
+        /// Sign of the move in progress, or 0 when none runs. While animating, a second move with
         /// the same sign is ignored.
         /// </summary>
-        private double _CurrentMove = -290f;
+        private double _CurrentMove = 0;
 
         private DispatcherTimer _SlideShowTimer = new DispatcherTimer();
 
-        private bool _btnVisableArrow = false;
+        private bool _btnVisibleArrow = false;
 
         #endregion
 
@@ -300,7 +299,7 @@ namespace Mir4Launcher
         /// Identifica la propiedad de la dependencia de la velocidad de la animación.
         /// </summary>
         public static readonly DependencyProperty TransitionSpeedProperty =
-            DependencyProperty.Register("TransitionSpeed", typeof(double), typeof(MMImageSlider), new PropertyMetadata((double)1.0));
+            DependencyProperty.Register("TransitionSpeed", typeof(double), typeof(MMImageSlider), new PropertyMetadata(1.0));
 
         #endregion
 
@@ -314,7 +313,7 @@ namespace Mir4Launcher
         {
             _SlideShowTimer = new DispatcherTimer();
             // The default of 15.160 s gives a 15160 ms tick.
-            _SlideShowTimer.Interval = TimeSpan.FromMilliseconds((this.SlideInterval * 1000));
+            _SlideShowTimer.Interval = TimeSpan.FromMilliseconds(this.SlideInterval * 1000);
             _SlideShowTimer.Tick += OnTimerTick;
             _SlideShowTimer.Start();
         }
@@ -322,7 +321,7 @@ namespace Mir4Launcher
         private void OnTimerTick(object sender, EventArgs e)
         {
             // The tick moves the strip only while no slide runs.
-            if (_FirstAnimation == false) slideMove((double)1);
+            if (!_IsAnimating) slideMove(1);
         }
 
         #endregion
@@ -336,8 +335,8 @@ namespace Mir4Launcher
             // TransitionSpeed of 1.0 gives a 1000 ms duration.
             _Animation = new DoubleAnimation
             (
-                -290,
-                -290,
+                0,
+                0,
                 new Duration(TimeSpan.FromMilliseconds(this.TransitionSpeed * 1000))
             );
             // Caps the animation at 40 frames per second.
@@ -348,7 +347,7 @@ namespace Mir4Launcher
         {
             // Previous sends +1 and next sends -1. The sign is what blocks a repeated move in the
             // same direction.
-            slideMove((double)1);
+            slideMove(1);
         }
 
         private void OnGotoNextClicked(object sender, RoutedEventArgs e)
@@ -358,10 +357,10 @@ namespace Mir4Launcher
 
         public bool BtnVisibleArrow
         {
-            get { return this._btnVisableArrow; }
+            get { return this._btnVisibleArrow; }
             set
             {
-                this._btnVisableArrow = value;
+                this._btnVisibleArrow = value;
                 this.OnPropertyChanged("BtnVisibleArrow");
             }
         }
@@ -384,9 +383,8 @@ namespace Mir4Launcher
         private void slideMove(double _position)
         {
             var _from = -ActualWidth;
-            var _to = (double)-290;
-            var _speedRatio = (double)1;
-            if (_FirstAnimation == true)
+            var _speedRatio = 1.0;
+            if (_IsAnimating)
             {
                 // While animating, a move in the same direction is dropped. A move in the opposite
                 // direction freezes the strip where it is and starts from there.
@@ -397,13 +395,13 @@ namespace Mir4Launcher
             _CurrentMove = _position;
             // Previous (+1) stops at 0, next (-1) at 2, and 0 goes back to rest at 1.
             _CurrentPosition = 1 - _position;
-            _to = -ActualWidth * _CurrentPosition;
+            var _to = -ActualWidth * _CurrentPosition;
 
             var _distance = (_to - _from);
             // Speed is scaled by distance to keep a constant pace: with ActualWidth 800 and a 400
             // px travel the ratio is 2, so the 1000 ms animation plays in 500 ms. Zero distance
             // keeps ratio 1 and avoids dividing by zero.
-            if (Math.Abs(_distance) > (double)0) _speedRatio = ActualWidth / Math.Abs(_distance);
+            if (Math.Abs(_distance) > 0) _speedRatio = ActualWidth / Math.Abs(_distance);
             _Animation.From = _from;
             _Animation.To = _to;
             _Animation.SpeedRatio = _speedRatio;
@@ -411,7 +409,7 @@ namespace Mir4Launcher
             // animationStop. Removing it with a new delegate works because delegates compare by
             // target and method.
             _Animation.Completed += new EventHandler(OnNextAnimationCompleted);
-            _FirstAnimation = true;
+            _IsAnimating = true;
             SlideCanvas.BeginAnimation(Canvas.LeftProperty, _Animation);
         }
 
@@ -432,8 +430,8 @@ namespace Mir4Launcher
         {
             // Unsubscribe first so this handler runs once per animation.
             _Animation.Completed -= new EventHandler(OnNextAnimationCompleted);
-            _FirstAnimation = false;
-            _CurrentMove = (double)0;
+            _IsAnimating = false;
+            _CurrentMove = 0;
             // Change the current image before snapping back to rest, so the reset position already
             // shows the new image.
             animationUpdate();
@@ -467,7 +465,7 @@ namespace Mir4Launcher
             }
 
             // Reset to rest so the next completion does not repeat this step.
-            _CurrentPosition = (double)1;
+            _CurrentPosition = 1;
         }
 
         #endregion
@@ -499,8 +497,7 @@ namespace Mir4Launcher
             // unchanged.
             if (targetType == typeof(double))
             {
-                var _value = (double)value;
-                return -_value;
+                return -(double)value;
             }
             return value;
         }
