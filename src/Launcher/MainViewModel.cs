@@ -435,9 +435,8 @@ namespace Launcher
 
                             VersionCheck();
 
-                            var currentRunIndex = iRunIndex;
-                            _gameRunIndex = currentRunIndex.ToString();
-                            RunClient(currentRunIndex);
+                            _gameRunIndex = iRunIndex.ToString();
+                            RunClient(iRunIndex);
                         };
                         timer.Start();
                     }
@@ -469,7 +468,7 @@ namespace Launcher
 
 
             ProcessManager.SetProcessExitedEvent(1, new EventHandler(OnClientFinished));
-            PrintLog.WRITE_LOG(@"RunClient(1)");
+            PrintLog.WRITE_LOG("RunClient(1)");
         }
 
         /// <summary>

@@ -205,7 +205,7 @@ namespace Mir4Launcher
 
                 // Waits for the client file to be released before the 300 ms pause and the
                 // rewrite.
-                bool bUnfinished = MirUtil.WaitFileUnLock(dataPath, 100, true);
+                MirUtil.WaitFileUnLock(dataPath, 100, true);
 
                 Thread.Sleep(300);
 
